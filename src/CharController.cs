@@ -49,33 +49,13 @@ public class CharController : Singleton<CharController>
 		characterTrigger.OnCollideEnterEvent += OnCollideEnter;
 		character.OnChangeTrackEvent += OnChangeTrack;
 		m_generatorLocation = GeneratorLocation.Instance;
-		m_generatorLocation.GenerationNext ();
-		m_currentPath = m_generatorLocation.firstLocation.GetTransforms ();
-		m_currentPathPoints = m_generatorLocation.firstLocation.GetPathPoints ();
-
-		// The window starts with the first visiblePointCount + 1 points (46 by default), so the
-		// first location needs at least that many or GetRange throws.
-		m_visiblePath = m_currentPathPoints.GetRange (0, visiblePointCount + 1);
-		// This is the oldest point in the window, dropped once the runner is far enough from it.
-		m_lastVisiblePointPath = m_visiblePath [0];
-		m_visiblePath.ForEach (p => m_visibleTransformPath.Add (p.transform));
-
-		m_locationIndex = 0;
-		m_pathIndex = 0;
 		m_argMoveVerticalTracer.Add ("islocal", true);
 		m_argMoveVerticalTracer.Add ("easetype", iTween.EaseType.linear);
 		m_argMoveVerticalTracer.Add ("time", 0.15f);
 
-		//再生成接续隧道
-		m_generatorLocation.GenerationNext ();
-		// From here on, activeLocation[m_locationIndex] is the location ahead and [m_locationIndex
-		// - 1] is the one being run.
-		m_locationIndex++;
+		InitPath ();
 
 		m_isBegin = true;
-
-		float distance = Vector3.Distance (m_currentPath [m_pathIndex].position, m_currentPath [m_pathIndex + 1].position);
-		m_runPathController.RunOnPath (m_currentPath [m_pathIndex], m_currentPath [m_pathIndex + 1], 0, distance);
 
 		character.enabled = true;
 		character.Run ();
@@ -162,10 +142,35 @@ public class CharController : Singleton<CharController>
 	}
 
 	/// <summary>
-	/// Inits the path.
+	/// Inits the path: the runner is put at the start of the first location, with the visible
+	/// window, the indices and the passed-location mark started afresh.
 	/// </summary>
 	public void InitPath ()
 	{
+		m_generatorLocation.GenerationNext ();
+		m_currentPath = m_generatorLocation.firstLocation.GetTransforms ();
+		m_currentPathPoints = m_generatorLocation.firstLocation.GetPathPoints ();
+
+		// The window starts with the first visiblePointCount + 1 points (46 by default), so the
+		// first location needs at least that many or GetRange throws.
+		m_visiblePath = m_currentPathPoints.GetRange (0, visiblePointCount + 1);
+		// This is the oldest point in the window, dropped once the runner is far enough from it.
+		m_lastVisiblePointPath = m_visiblePath [0];
+		m_visibleTransformPath.Clear ();
+		m_visiblePath.ForEach (p => m_visibleTransformPath.Add (p.transform));
+
+		m_locationIndex = 0;
+		m_pathIndex = 0;
+		passedLocationTransform = null;
+
+		//再生成接续隧道
+		m_generatorLocation.GenerationNext ();
+		// From here on, activeLocation[m_locationIndex] is the location ahead and [m_locationIndex
+		// - 1] is the one being run.
+		m_locationIndex++;
+
+		float distance = Vector3.Distance (m_currentPath [m_pathIndex].position, m_currentPath [m_pathIndex + 1].position);
+		m_runPathController.RunOnPath (m_currentPath [m_pathIndex], m_currentPath [m_pathIndex + 1], 0, distance);
 	}
 
 	private bool IsStuning ()

@@ -924,9 +924,7 @@ foreach (RaycastHit hit in hits) {
 
 				// создание пролетающих в воздухе звездочек
 					if(status_stars_generation<0){
-						// In this call 12 is passed as PathPointEnd, so stars are placed only
-						// while the end index exceeds the start index.
-						if(status_stars_generation==-1)SetBonus(m_stars,ls,12,starTrackIndexBegin, 0.2f);
+						if(status_stars_generation==-1)SetBonus(m_stars,ls,ls+12,starTrackIndexBegin, 0.2f);
 							else {
 								SetBonus(m_stars,ls,ls+6, starTrackIndexBegin, 0.2f);
 								SetBonus(m_stars,ls+6,ls+7, -status_stars_generation, 0.2f);
@@ -1100,6 +1098,7 @@ foreach (RaycastHit hit in hits) {
 
 		GameObject GenLoc=GameObject.Find("LocationGenerator");
 		GenLoc.GetComponent<GeneratorLocation>().Replay();
+		Singleton<CharController>.Instance.InitPath();
 		
 		m_transform = start_transform;
 

@@ -20,10 +20,9 @@ public class	CharacterSetup	:	MonoBehaviour {
 	
 	void	Update() {
 		
-		for (int i=0; i < modelParent.transform.GetChildCount(); i++) {
+		for (int i=modelParent.transform.GetChildCount() - 1; i >= 0; i--) {
 			
-			// Destroying by rising index while children shift skips every other child, so not
-			// every old model may be removed.
+			// Destroyed from the last index down, so every old model is removed.
 			DestroyImmediate(modelParent.transform.GetChild(i).gameObject);
 			
 		}

@@ -34,16 +34,9 @@ Location m_previewLocation;
 	public void Replay()
 	{
 		Debug.Log("ReplayGenerator");
-		m_locations.Clear();
+		// The locations Awake found are kept; a tag search now would see only the active ones.
 		m_activeLocations.Clear();
 		m_path.Clear();
-		
-		GameObject[] gos = GameObject.FindGameObjectsWithTag("Location");
-		foreach(GameObject go in gos)
-		{
-			Location location = go.GetComponent<Location>();
-			m_locations.Add(location);
-		}
 		
 		m_locations.ForEach(delegate(Location l) 
 		{						
@@ -69,14 +62,12 @@ Location m_previewLocation;
 		
 		// Numbers the first pivotCount path points 0, 1, 2 and so on. pivotCount must not exceed
 		// the number of points appended just above.
-		for(int i = 0; i < m_locations[0].gameObject.GetComponentInChildren<GeneratorPivots>().pivotCount; ++i)
+		for(int i = 0; i < firstLocation.gameObject.GetComponentInChildren<GeneratorPivots>().pivotCount; ++i)
 		{
 			m_path[i].current_distance = i;
 		}
 		
-		// The pivot count is read from m_locations[0], which is whichever object the tag search
-		// returned first, not necessarily firstLocation.
-		last_distance = m_locations[0].GetComponentInChildren<GeneratorPivots>().pivotCount;
+		last_distance = firstLocation.GetComponentInChildren<GeneratorPivots>().pivotCount;
 	}
 
 float last_distance=0f;
@@ -111,7 +102,7 @@ float last_distance=0f;
 		
 		firstLocation.parametres["count"] = firstLocation.GetPathPoints().Count.ToString();
 		
-		GeneratorPivots pivots = m_locations[0].gameObject.GetComponentInChildren<GeneratorPivots>();	
+		GeneratorPivots pivots = firstLocation.gameObject.GetComponentInChildren<GeneratorPivots>();	
 		
 		if(pivots!=null)
 		{

@@ -77,6 +77,8 @@ public class Shop : MonoBehaviour {
 	public static int SaveSecondsAbs;
 	public static float SaveSecondsRlt;
     public static int StarsAdd;
+	// Flight seconds of elf types 0, 1 and 2, as SetRunType gives them.
+	public static float[] elf_fly_seconds = {4f, 8f, 12f};
 	
 	public IAchievement[] achievements;
 	public UILabel infolabel;
@@ -333,6 +335,9 @@ public class Shop : MonoBehaviour {
 
 	public void AchLoad(string achId, float addPerc)
 	{
+		Social.ReportProgress(achId, addPerc, (bool success) => {
+			Debug.Log("AchLoad " + achId + ": " + success);
+		});
 	}
 	
 	public void RestorePurchase()
@@ -345,8 +350,7 @@ public class Shop : MonoBehaviour {
 
 		int numCostItem = (int)(ShopItemsData[idInListItem].start_price * Mathf.Pow(ShopItemsData[idInListItem].multiplicator, CurrentBuysBoost[idInListItem] + 1));
 		
-		// The check is strict, so a player whose stars exactly equal the price cannot buy.
-		if(gold > numCostItem && ShopItemsData[idInListItem].max_level > CurrentBuysBoost[idInListItem])
+		if(gold >= numCostItem && ShopItemsData[idInListItem].max_level > CurrentBuysBoost[idInListItem])
 		{
 			AchLoad("desher_fb", 100.0f);
 			gold -= numCostItem;
@@ -401,8 +405,8 @@ public class Shop : MonoBehaviour {
 		int numCostItem = cost;
 
 		
-		// As in Buy, the stars must be strictly greater than the cost, and no level changes here.
-		if(gold > numCostItem)
+		// As in Buy, the stars must cover the cost, and no level changes here.
+		if(gold >= numCostItem)
 		{
 			AchLoad("desher_fb", 100.0f);
 			success = true;
@@ -420,6 +424,7 @@ public class Shop : MonoBehaviour {
 	
 	public void BuyStars(ShopItem s)
 	{
+		StoreBilling.purchaseProduct(StoreItemsData[s.idItemInList].code);
 	}
 	
 	public event System.Action ErrorPurchase;
@@ -432,10 +437,12 @@ public class Shop : MonoBehaviour {
 	
 	void OnEnable()
 	{
+		StoreBilling.purchaseFailedEvent += purchaseFailedEvent;
 	}
 	
 	void OnDisable()
 	{
+		StoreBilling.purchaseFailedEvent -= purchaseFailedEvent;
 		// Stars are written on disable so a purchase is not lost when the object goes away.
 		PlayerPrefs.SetInt ("stars", gold);
 		PlayerPrefs.GetInt ("KeysCount", KeysCount);

@@ -1,0 +1,1 @@
+public static class MenuScene { public static void Create() { } }

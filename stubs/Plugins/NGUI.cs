@@ -1,0 +1,63 @@
+// Stand-in for the NGUI user-interface plug-in: the widgets and the colour tween that the game's
+// scripts use (UILabel, UISprite, UISlider, UIScrollView, UIScrollBar, TweenColor).
+using UnityEngine;
+
+public class UILabel : MonoBehaviour
+{
+	public string text = "";
+	public Color gradientBottom = Color.white;
+}
+
+public class UISprite : MonoBehaviour
+{
+	public enum FillDirection { Horizontal, Vertical, Radial90, Radial180, Radial360 }
+	public int width = 100;
+	public int height = 100;
+	public string spriteName = "";
+	public FillDirection fillDirection = FillDirection.Horizontal;
+}
+
+/// <summary>The value stays within 0..1 and, with more than one step, on the nearest step.</summary>
+public class UISlider : MonoBehaviour
+{
+	public int numberOfSteps = 0;
+	float m_value = 1f;
+
+	public float sliderValue
+	{
+		get { return m_value; }
+		set
+		{
+			float v = Mathf.Clamp01(value);
+			if (numberOfSteps > 1)
+				v = (float)System.Math.Round(v * (numberOfSteps - 1)) / (numberOfSteps - 1);
+			m_value = v;
+		}
+	}
+}
+
+public class UIScrollView : MonoBehaviour { }
+
+public class UIScrollBar : MonoBehaviour { }
+
+/// <summary>Tweens its value from "from" to "to" over duration when played forward, and back when played in reverse.</summary>
+public class TweenColor : MonoBehaviour
+{
+	public Color from = Color.white;
+	public Color to = Color.red;
+	public float duration = 0.5f;
+	public Color value = Color.white;
+	float m_factor;
+	int m_direction;
+
+	public void Play(bool forward)
+	{
+		m_direction = forward ? 1 : -1;
+	}
+
+	void Update()
+	{
+		m_factor = Mathf.Clamp01(m_factor + m_direction * Time.deltaTime / duration);
+		value = Color.Lerp(from, to, m_factor);
+	}
+}
