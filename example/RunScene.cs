@@ -16,7 +16,7 @@ public static class RunScene
 		Location first = null;
 		for (int i = 0; i < 6; i++)
 		{
-			Location location = MakeLocation("Location" + i, i * PointsPerLocation * 0.5f, i % 2 == 1);
+			Location location = MakeLocation("Location" + i, i * PointsPerLocation * 0.5f);
 			if (i == 0) first = location;
 		}
 		Make("LocationGenerator").AddComponent<GeneratorLocation>().firstLocation = first;
@@ -89,7 +89,7 @@ public static class RunScene
 		character.transformHorizontal = horizontal.transform;
 		character.transformVertical = vertical.transform;
 		character.jumpSideEasyType = iTween.EaseType.linear;
-		character.jumpSideTime = 0.2f;
+		character.jumpSideTime = 0.3f;
 		character.jumpMaxSpeed = 4;
 		character.jumpAcceleration = 6;
 		character._MainCamera = camera;
@@ -158,7 +158,7 @@ public static class RunScene
 			tracer.layerObstacleCanRunUp = RunUpLayer;
 			tracer.layerMaskCheckRunUp = 1 << RunUpLayer;
 			tracer.layerMaskPickRoof = 1 << RunUpLayer;
-			Boxed("trigger", tracers[i], 0, 0, 0.5f, 0.3f, 1f, 0.3f, 0.5f).AddComponent<VerticalTracerTrigger>();
+			Boxed("trigger", tracers[i], 0, 0, 0.5f, 0.3f, 1f, 0.02f, 0.5f).AddComponent<VerticalTracerTrigger>();
 		}
 
 		GameObject target = Make("CameraTarget", desher, 0, 1.4f, -3);
@@ -216,7 +216,7 @@ public static class RunScene
 		component.index = index;
 	}
 
-	static Location MakeLocation(string name, float z, bool longJump)
+	static Location MakeLocation(string name, float z)
 	{
 		GameObject root = Make(name, null, 0, 0, z);
 		root.tag = "Location";
@@ -234,7 +234,7 @@ public static class RunScene
 		pivots.pivotCount = PointsPerLocation;
 		pivots.parent = path;
 		pivots.distance = 0.5f;
-		if (longJump) Boxed("long_jump_col", root, 0, 0, 12, 3.5f, 2f, 0.5f, 1f);
+		Boxed("long_jump_col", root, 0, 0, 12, 3.5f, 2f, 0.5f, 1f);
 		return location;
 	}
 
@@ -282,7 +282,7 @@ public static class RunScene
 		obstacle.model = model;
 		if (stops)
 		{
-			Boxed("stop_col", model, 0, 0.3f, -length / 2 - 0.3f, 0.8f, 0.4f, 0.4f).AddComponent<StopTraffic>();
+			Boxed("stop_col", model, 0, 0.5f, -length / 2 - 0.3f, 0.8f, 0.8f, 0.4f).AddComponent<StopTraffic>();
 			Boxed("jump_col", model, 0, 1.4f, 0, 0.9f, 0.3f, length);
 			Boxed("left_col", model, -0.5f, 0.45f, 0, 0.1f, 0.6f, length * 0.8f);
 			Boxed("right_col", model, 0.5f, 0.45f, 0, 0.1f, 0.6f, length * 0.8f);
