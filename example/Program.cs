@@ -66,14 +66,14 @@ public static class Program
 					new Touch { position = new Vector2(100, 100), phase = TouchPhase.Ended, tapCount = count });
 				return "";
 			case "press":
-				Object(w[1]).SendMessage(w[2]);
+				Object(string.Join(" ", w.Skip(1).Take(w.Length - 2))).SendMessage(w[w.Length - 1]);
 				return "";
 			case "click":
-				Object(w[1]).SendMessage("OnClick");
+				Object(Rest(w)).SendMessage("OnClick");
 				return "";
 			case "show":
 			case "hide":
-				Object(w[1]).SetActive(w[0] == "show");
+				Object(Rest(w)).SetActive(w[0] == "show");
 				return "";
 			case "answer":
 				if (AndroidDialog.current == null) return "no dialog\n";
@@ -85,10 +85,12 @@ public static class Program
 			case "print":
 				return Screen();
 			case "tree":
-				return Tree(Object(w[1]).transform, "");
+				return Tree(Object(Rest(w)).transform, "");
 		}
 		return "? unknown command " + w[0] + "\n";
 	}
+
+	static string Rest(string[] w) => string.Join(" ", w.Skip(1));
 
 	static GameObject Object(string name) => Engine.FindAny(name) ?? throw new ArgumentException("no object " + name);
 
@@ -137,7 +139,7 @@ public static class Program
 
 	static string Tree(Transform t, string indent)
 	{
-		string s = indent + t.name + (t.gameObject.activeSelf ? "" : " (inactive)") + " " + t.position + "\n";
+		string s = indent + t.name + (t.gameObject.activeSelf ? "" : " (inactive)") + " " + t.position + " rotation " + t.eulerAngles + "\n";
 		foreach (Transform child in t) s += Tree(child, indent + "  ");
 		return s;
 	}

@@ -190,16 +190,16 @@ public static class RunScene
 		generator.moveObstaclePrefabs = new[] { Asset(Vehicle("GenJeep", "Jeep", 2f, 1.8f, true)).GetComponent<Obstacle>() };
 		generator.starPrefab = Pickup("GenStar", "Star", true).GetComponent<Obstacle>();
 		generator.starPrefab.specialCount = 6;
-		generator.motorollerPrefab = Pickup("GenMotoroller", "motoroller_01", true).GetComponent<Obstacle>();
-		generator.roketPrefab = Pickup("GenRoket", "roket_01", true).GetComponent<Obstacle>();
+		generator.motorollerPrefab = Pickup("GenMotoroller", "motoroller_01", true, true).GetComponent<Obstacle>();
+		generator.roketPrefab = Pickup("GenRoket", "roket_01", true, true).GetComponent<Obstacle>();
 		GameObject scheme = Make("Scheme", generatorObject);
 		ObstacleScheme obstacleScheme = scheme.AddComponent<ObstacleScheme>();
 		obstacleScheme.left = Make("Left", scheme);
 		obstacleScheme.middle = Make("Middle", scheme);
 		obstacleScheme.right = Make("Right", scheme);
-		Component(obstacleScheme.left, generator.obstaclePrefabs[0], 2);
+		Component(obstacleScheme.left, generator.moveObstaclePrefabs[0], 2);
 		Component(obstacleScheme.left, generator.obstaclePrefabs[0], 0);
-		Component(obstacleScheme.middle, generator.starPrefab, 1);
+		Component(obstacleScheme.right, generator.obstaclePrefabs[0], 1);
 		generator.schemes = new[] { obstacleScheme };
 
 		PullManager pull = Make("PullManager").AddComponent<PullManager>();
@@ -292,7 +292,7 @@ public static class RunScene
 	}
 
 	/// <summary>A collectible: the root holds Obstacle and Prize, its first child the named collider.</summary>
-	static GameObject Pickup(string name, string colliderName, bool onTrack)
+	static GameObject Pickup(string name, string colliderName, bool onTrack, bool prizePivot = false)
 	{
 		GameObject root = Make(name);
 		GameObject model = Boxed(colliderName, root, 0, 0, 0, 0.4f, 0.4f, 0.4f);
@@ -303,6 +303,7 @@ public static class RunScene
 			obstacle.type = Obstacle.Type.T_POWERUP;
 			obstacle.model = model;
 			root.AddComponent<Prize>();
+			if (prizePivot) obstacle.pivotForPrize = Make("PrizePivot", root);
 		}
 		return Asset(root);
 	}

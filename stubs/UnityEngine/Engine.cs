@@ -70,9 +70,12 @@ namespace UnityEngine
 			MonoBehaviour[] all = s_behaviours.Where(Eligible).ToArray();
 			foreach (MonoBehaviour mb in all)
 				if (mb.live && !mb.started && !mb.destroyed) { mb.started = true; Callback(mb, "Start"); }
+			// The physics step comes after Start and before Update, as the engine's does: pairs that
+			// began or stopped overlapping by the last frame's moves send their trigger messages.
+			s_pairs = Physics.Triggers(s_colliders, s_pairs);
 			Each(all, "Update");
 			Resume(c => c.wait is WaitForSeconds ? Time.time >= c.resumeAt - 1e-4f
-				: c.wait is WWW w ? w.isDone : c.wait is Coroutine d ? d.done
+				: c.wait is WWW w ? w.Finish() && c.resumeFrame <= Time.frameCount : c.wait is Coroutine d ? d.done
 				: !(c.wait is WaitForEndOfFrame || c.wait is WaitForFixedUpdate) && c.resumeFrame <= Time.frameCount);
 			foreach (var inv in s_invokes.Where(v => Time.time >= v.at - 1e-4f).ToList())
 			{
@@ -82,7 +85,6 @@ namespace UnityEngine
 			foreach (Animation a in s_animations.ToList())
 				if (!a.destroyed && !a.gameObject.isAsset && a.enabled && a.gameObject.activeInHierarchy) a.Advance(Time.deltaTime);
 			Each(all, "LateUpdate");
-			s_pairs = Physics.Triggers(s_colliders, s_pairs);
 			GuiLabels.Clear();
 			Each(all, "OnGUI");
 			s_inEndOfFrame = true;

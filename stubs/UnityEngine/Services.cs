@@ -106,21 +106,27 @@ namespace UnityEngine
 	public sealed class WWW
 	{
 		static readonly HttpClient s_http = new HttpClient { Timeout = TimeSpan.FromSeconds(5) };
-		volatile bool m_done;
+		readonly System.Threading.Tasks.Task m_request;
 		public string url { get; }
 		public string text { get; private set; } = "";
 		public string error { get; private set; }
-		public bool isDone => m_done;
+		public bool isDone => m_request.IsCompleted;
 
 		public WWW(string url)
 		{
 			this.url = url;
-			s_http.GetStringAsync(url).ContinueWith(t =>
+			m_request = s_http.GetStringAsync(url).ContinueWith(t =>
 			{
 				if (t.IsCompletedSuccessfully) text = t.Result;
 				else error = t.Exception?.GetBaseException().Message ?? "failed";
-				m_done = true;
 			});
+		}
+
+		/// <summary>Waits for the reply (a coroutine that yields a WWW resumes in the next frame with it).</summary>
+		internal bool Finish()
+		{
+			m_request.Wait();
+			return true;
 		}
 	}
 
