@@ -97,6 +97,25 @@ public class RunTests
 		Assert.True(C.IsSlideDown && Anim.IsPlaying(C.animationSlideDown.name));
 		Assert.True(Play.Until(() => Anim.IsPlaying(C.animationRun.name), 30));
 		Assert.False(C.IsSlideDown);
+		Play.Do("swipe 100 300 110 100");
+		Assert.True(C.IsSlideDown);
+		Engine.Frame(20);
+		Play.Do("swipe 100 100 110 300");
+		Assert.False(C.IsContactGround);
+	}
+
+	[Fact]
+	public void InputSystemSlidesOncePerTouchAndTapsOnlyWithoutASlide()
+	{
+		Play.Load("run");
+		Engine.Frame();
+		System.Collections.Generic.List<string> seen = new System.Collections.Generic.List<string>();
+		InputSystem.Instance.eventOnSlideBegin += (begin, current) => seen.Add("slide " + begin + " " + current);
+		InputSystem.Instance.eventOnTap += count => seen.Add("tap " + count);
+		Play.Do("swipe 100 100 300 120");
+		Play.Do("tap 2");
+		Play.Do("swipe 100 100 105 102");
+		Assert.Equal(new[] { "slide (100.00, 100.00, 0.00) (300.00, 120.00, 0.00)", "tap 2", "tap 1" }, seen);
 	}
 
 	[Fact]
@@ -429,6 +448,9 @@ public class RunTests
 		Transform camera = Play.Find("Main Camera").transform;
 		Assert.True(Vector3.Distance(camera.position, Play.Find("CameraTarget").transform.position) < 1.5f);
 		Assert.Equal(58f, C._MainCamera.fieldOfView, 0);
+		Play.Do("key LeftArrow");
+		Engine.Frame(40);
+		Assert.Equal(-1f, Play.Find("CameraTarget").transform.localPosition.x, 2);
 		C.SetRunType(Character.RunType.RT_MOTOROLLER);
 		Engine.Frame(30);
 		Assert.True(C._MainCamera.fieldOfView > 65);
