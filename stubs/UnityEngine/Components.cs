@@ -103,7 +103,7 @@ namespace UnityEngine
 		{
 			List<RaycastHit> hits = new List<RaycastHit>();
 			direction = direction.normalized;
-			foreach (Collider c in Engine.Scene.SelectMany(g => g.components.OfType<Collider>()).Where(c => Live(c) && (layerMask & (1 << c.gameObject.layer)) != 0))
+			foreach (Collider c in Engine.Colliders.Where(c => Live(c) && (layerMask & (1 << c.gameObject.layer)) != 0))
 			{
 				Transform t = c.transform;
 				Vector3 o = t.InverseTransformPoint(origin), d = t.InverseTransformPoint(origin + direction) - o;
@@ -154,10 +154,10 @@ namespace UnityEngine
 
 		/// <summary>After a frame's updates: colliders of different roots that begin or stop overlapping
 		/// send OnTriggerEnter/OnTriggerExit to both objects. Only pairs with a receiver are checked.</summary>
-		internal static HashSet<(Collider, Collider)> Triggers(List<Collider> colliders, HashSet<(Collider, Collider)> pairs)
+		internal static HashSet<(Collider, Collider)> Triggers(HashSet<(Collider, Collider)> pairs)
 		{
-			colliders.RemoveAll(c => c.destroyed);
-			Collider[] live = colliders.Where(Live).ToArray();
+			Engine.Colliders.RemoveAll(c => c.destroyed);
+			Collider[] live = Engine.Colliders.Where(Live).ToArray();
 			Dictionary<Collider, (Vector3 min, Vector3 max)> boxes = live.ToDictionary(c => c, WorldBox);
 			Dictionary<Collider, Transform> roots = live.ToDictionary(c => c, c => c.transform.root);
 			HashSet<(Collider, Collider)> now = new HashSet<(Collider, Collider)>();

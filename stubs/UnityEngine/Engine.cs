@@ -16,6 +16,8 @@ namespace UnityEngine
 		static readonly List<MonoBehaviour> s_behaviours = new List<MonoBehaviour>();
 		static readonly List<Animation> s_animations = new List<Animation>();
 		static readonly List<Collider> s_colliders = new List<Collider>();
+		/// <summary>Every collider attached since the scene loaded; physics reads its live ones.</summary>
+		internal static List<Collider> Colliders => s_colliders;
 		static readonly List<Coroutine> s_coroutines = new List<Coroutine>();
 		static readonly List<(MonoBehaviour owner, string method, float at)> s_invokes = new List<(MonoBehaviour, string, float)>();
 		static readonly List<(Object obj, float at)> s_destroy = new List<(Object, float)>();
@@ -72,7 +74,7 @@ namespace UnityEngine
 				if (mb.live && !mb.started && !mb.destroyed) { mb.started = true; Callback(mb, "Start"); }
 			// The physics step comes after Start and before Update, as the engine's does: pairs that
 			// began or stopped overlapping by the last frame's moves send their trigger messages.
-			s_pairs = Physics.Triggers(s_colliders, s_pairs);
+			s_pairs = Physics.Triggers(s_pairs);
 			Each(all, "Update");
 			Resume(c => c.wait is WaitForSeconds ? Time.time >= c.resumeAt - 1e-4f
 				: c.wait is WWW w ? w.Finish() && c.resumeFrame <= Time.frameCount : c.wait is Coroutine d ? d.done
