@@ -15,7 +15,14 @@ public static class Program
 		if (seedAt >= 0) UnityEngine.Random.seed = int.Parse(args[seedAt + 1]);
 		int prefsAt = Array.IndexOf(args, "--prefs");
 		PlayerPrefs.Open(prefsAt >= 0 ? args[prefsAt + 1] : "player.prefs");
-		if (!Load(scene)) { Console.Error.WriteLine("usage: run|menu|editor [--seed N] [--prefs FILE]"); return 2; }
+		int screenAt = Array.IndexOf(args, "--screen");
+		if (screenAt >= 0)
+		{
+			string[] size = args[screenAt + 1].Split('x');
+			UnityEngine.Screen.width = int.Parse(size[0]);
+			UnityEngine.Screen.height = int.Parse(size[1]);
+		}
+		if (!Load(scene)) { Console.Error.WriteLine("usage: run|menu|editor [--seed N] [--prefs FILE] [--screen WxH]"); return 2; }
 		string line;
 		while (!Application.isQuitting && (line = Console.ReadLine()) != null)
 		{
@@ -24,8 +31,15 @@ public static class Program
 			try { Console.Write(Command(w)); }
 			catch (Exception e) { Console.WriteLine("? " + e.Message); }
 		}
-		PlayerPrefs.Save();
+		End();
 		return 0;
+	}
+
+	/// <summary>The end of a session: the engine's quitting, then the preferences saved.</summary>
+	public static void End()
+	{
+		Engine.Quit();
+		PlayerPrefs.Save();
 	}
 
 	public static bool Load(string scene)
@@ -44,6 +58,7 @@ public static class Program
 	{
 		int N(int i, int d) => w.Length > i ? int.Parse(w[i]) : d;
 		float F(int i) => float.Parse(w[i], CultureInfo.InvariantCulture);
+		Engine.StartPending();
 		switch (w[0])
 		{
 			case "frames":
@@ -139,7 +154,9 @@ public static class Program
 
 	static string Tree(Transform t, string indent)
 	{
-		string s = indent + t.name + (t.gameObject.activeSelf ? "" : " (inactive)") + " " + t.position + " rotation " + t.eulerAngles + "\n";
+		UISprite sprite = t.GetComponent<UISprite>();
+		string s = indent + t.name + (t.gameObject.activeSelf ? "" : " (inactive)") + " " + t.position
+			+ (sprite != null ? " size " + sprite.width + " x " + sprite.height : "") + " rotation " + t.eulerAngles + "\n";
 		foreach (Transform child in t) s += Tree(child, indent + "  ");
 		return s;
 	}

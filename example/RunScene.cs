@@ -34,8 +34,8 @@ public static class RunScene
 		cameraTranslate.speedMove = 5;
 		cameraTranslate.speedMoveY = 5;
 		AudioListener listener = cameraObject.AddComponent<AudioListener>();
-		cameraObject.AddComponent<AudioSource>();
-		AudioSource music = Make("Music").AddComponent<AudioSource>();
+		// One audio source serves the music and every effect (LocalAudio.audio), so sound off mutes them all.
+		AudioSource music = cameraObject.AddComponent<AudioSource>();
 
 		// UI, far below the track so that it takes no part in its physics.
 		GameObject anchor = Make("Anchor", Make("Camera", Make("UI Root (2D)", null, 0, -10000, 0)));

@@ -23,6 +23,7 @@ public static class ShopBuild
 		shop.ShopStore = new ShopItem[9];
 		for (int i = 0; i < 9; i++)
 			shop.ShopStore[i] = Item("Store " + i, shop.shopstorepanel, shop, ShopItem.ShopSection.store, i);
+		shop.ShopStore[8].TitleLabel.text = "Double stars";
 		Item("No Ads", panel, shop, ShopItem.ShopSection.no_ads, 0);
 		shop.infolabel = Label("Info", panel);
 		shop.shop_record_url = Server + "add_buy_record.php";

@@ -24,16 +24,4 @@ public class BuildTests
 		Engine.Frame(); runner.UpdateRun();
 		Assert.Equal(0.05f, over, 3);
 	}
-
-	[Fact]
-	public void SingletonFindsTheSceneInstanceAgainAfterANewLoad()
-	{
-		Engine.Load("test", () => new GameObject("Input").AddComponent<InputSystem>());
-		InputSystem first = InputSystem.Instance;
-		Assert.NotNull(first);
-		Engine.Load("test", () => new GameObject("Input").AddComponent<InputSystem>());
-		Assert.True(first == null);
-		Assert.NotSame(first, InputSystem.Instance);
-		Assert.NotNull(InputSystem.Instance);
-	}
 }

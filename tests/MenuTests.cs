@@ -44,7 +44,6 @@ public class MenuTests
 	public void M3_ABoostIsBoughtWithEnoughStarsAndRecordedOnTheServer()
 	{
 		Play.Load("menu", 1, () => PlayerPrefs.SetInt("stars", 500));
-		Engine.Frame();
 		Play.Do("show Panel - Shop");
 		string output = Play.Output(() => { Play.Do("click Boost 0"); Engine.Frame(2); });
 		Assert.Equal("1/4", Play.Label("Boost 0/Levels"));
@@ -58,6 +57,11 @@ public class MenuTests
 		Play.Do("press Shop ReCount");
 		Assert.Equal("0/4", Play.Label("Boost 0/Levels"));
 		Assert.Equal(500, Shop.gold);
+		// The refund lasts into the next session.
+		Program.End();
+		Program.Load("menu");
+		Play.Do("show Panel - Shop");
+		Assert.Equal("500", Play.Label("Panel - Shop/Score - Label/UILabel - Shop Count Stars"));
 	}
 
 	[Fact]
@@ -75,8 +79,6 @@ public class MenuTests
 	public void M3_NoAdsBoughtWithStarsStopsTheAds()
 	{
 		Play.Load("menu", 1, () => PlayerPrefs.SetInt("stars", 20000));
-		Engine.Frame();
-		Play.Do("show Panel - Shop");
 		Play.Do("click No Ads");
 		Assert.Equal("Buyed", Buy("No Ads"));
 		Assert.Equal(0, Shop.gold);
@@ -91,9 +93,10 @@ public class MenuTests
 	[Fact]
 	public void M3_AStorePackAnswersUnpaidAndCreditsNothing()
 	{
-		Play.Load("menu", 1, () => PlayerPrefs.SetInt("stars", 5));
-		Engine.Frame();
+		Play.Load("menu", 1, () => { PlayerPrefs.SetInt("stars", 5); PlayerPrefs.SetInt("StarsAdd", 2); });
 		Play.Do("show Panel - Shop");
+		Play.Do("click Store 8");
+		Assert.Equal("", Play.Label("Panel - Shop/Info"));
 		Play.Do("click Store 2");
 		Assert.Contains("purchaseFailedEvent: unpaid: desher_bxos", Play.Label("Panel - Shop/Info"));
 		Assert.Equal(5, Shop.gold);

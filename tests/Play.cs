@@ -35,7 +35,6 @@ public static class Play
 		Program.Load(scene);
 	}
 
-	public static string Do(params string[] command) => Program.Command(command);
 	public static Character Runner => Find("Desher").GetComponent<Character>();
 	/// <summary>Loads the run scene and starts the run with Space.</summary>
 	public static Character Run(int seed = 1, Action prefs = null)

@@ -374,19 +374,15 @@ public class RunTests
 	public void R12_TheEndOfARunFillsTheEndPanelSavesAndReports()
 	{
 		Play.Run(2);
-		string output = Play.Output(() =>
-		{
-			EndTheRun();
-			Engine.Frame(25);
-			Assert.DoesNotContain("Ad:", Play.Output(() => { }));
-			for (int i = 0; i < 50; i++) { Engine.Frame(); System.Threading.Thread.Sleep(5); }
-		});
+		string output = Play.Output(() => { EndTheRun(); Engine.Frame(25); });
+		Assert.DoesNotContain("Ad:", output);
+		string later = Play.Output(() => Engine.Frame(10));
+		Assert.Contains("Ad: full-screen ad shows", later);
 		Assert.Equal(Point.ToString(), Play.Label("Panel - EndGame/Scores/UILabel - Score - Right"));
 		Assert.Equal(Point, PlayerPrefs.GetInt("MaxTotalPath"));
 		Assert.Equal(Point, PlayerPrefs.GetInt("max_path"));
 		Assert.Equal(Character.CountStars, PlayerPrefs.GetInt("stars"));
 		Assert.Contains("add_stat: ok", output);
-		Assert.Contains("Ad: full-screen ad shows", output);
 		Assert.Equal(0f, Time.timeScale);
 	}
 
@@ -416,6 +412,7 @@ public class RunTests
 		GeneratorLocation generator = GeneratorLocation.Instance;
 		Play.Until(() => !generator.firstLocation.gameObject.activeSelf, 400);
 		EndTheRun();
+		Location[] activeAtReplay = generator.activeLocation.ToArray();
 		Play.Do("press Desher ReplayGame");
 		Engine.Frame();
 		Assert.Equal(generator.firstLocation, generator.activeLocation[0]);
@@ -423,8 +420,12 @@ public class RunTests
 		Assert.True(Vector3.Distance(C.transform.position, generator.firstLocation.GetTransforms()[0].position) < 0.5f);
 		Assert.Equal("0", Play.Label("Label - Total Path"));
 		Assert.False(C.IsEndGame);
-		Engine.Frame(30);
-		Assert.True(Point > 0);
+		// The run goes on past locations that were inactive at the replay, each set at its predecessor's end.
+		Assert.True(Play.Until(() => Point > 4 * RunScene.PointsPerLocation, 3000));
+		Assert.Contains(generator.activeLocation, l => l != generator.firstLocation && !activeAtReplay.Contains(l));
+		for (int i = 1; i < generator.activeLocation.Count; i++)
+			Assert.True(Vector3.Distance(generator.activeLocation[i].transform.position, generator.activeLocation[i - 1].target.position) < 0.01f);
+		Assert.False(C.IsEndGame);
 	}
 
 	[Fact]
@@ -459,10 +460,12 @@ public class RunTests
 	[Fact]
 	public void R17_SoundFollowsTheSavedPreference()
 	{
-		Play.Load("run", 1, () => PlayerPrefs.SetInt("Sound state", 0));
-		Assert.True(Play.Find("Music").GetComponent<AudioSource>().mute);
-		Play.Load("run");
-		Assert.False(Play.Find("Music").GetComponent<AudioSource>().mute);
+		Play.Run(1, () => PlayerPrefs.SetInt("Sound state", 0));
+		Play.Do("key UpArrow");
+		Assert.Null(C.LocalAudio.audio.lastPlayed);
+		Play.Run(1);
+		Play.Do("key UpArrow");
+		Assert.Equal(C.usualjump, C.LocalAudio.audio.lastPlayed);
 	}
 
 	[Fact]

@@ -1,5 +1,7 @@
 // Stand-in for the game's HTTP server on loopback: keeps in memory the scores that add_score.php and
-// add_stat.php receive, answers top5.txt and get_rank.php from them, and records purchases.
+// add_stat.php receive, answers top5.txt and get_rank.php from them, and answers add_buy_record.php
+// "ok" without keeping the purchase (only the request line is printed, as for every request).
+// Other paths get 404.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -36,7 +38,7 @@ public static class GameServer
 				Console.WriteLine("server: " + context.Request.RawUrl);
 				string reply;
 				lock (scores) reply = Answer(context.Request, scores);
-				byte[] body = Encoding.UTF8.GetBytes(reply);
+				byte[] body = Encoding.UTF8.GetBytes(reply ?? "");
 				context.Response.StatusCode = reply == null ? 404 : 200;
 				if (reply != null) context.Response.OutputStream.Write(body, 0, body.Length);
 				context.Response.Close();

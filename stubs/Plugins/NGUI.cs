@@ -40,24 +40,8 @@ public class UIScrollView : MonoBehaviour { }
 
 public class UIScrollBar : MonoBehaviour { }
 
-/// <summary>Tweens its value from "from" to "to" over duration when played forward, and back when played in reverse.</summary>
+/// <summary>The colour tween: nothing is drawn here, so playing it changes nothing that can be seen.</summary>
 public class TweenColor : MonoBehaviour
 {
-	public Color from = Color.white;
-	public Color to = Color.red;
-	public float duration = 0.5f;
-	public Color value = Color.white;
-	float m_factor;
-	int m_direction;
-
-	public void Play(bool forward)
-	{
-		m_direction = forward ? 1 : -1;
-	}
-
-	void Update()
-	{
-		m_factor = Mathf.Clamp01(m_factor + m_direction * Time.deltaTime / duration);
-		value = Color.Lerp(from, to, m_factor);
-	}
+	public void Play(bool forward) { }
 }

@@ -9,7 +9,6 @@ namespace UnityEngine
 	public class Collider : Component
 	{
 		public bool enabled = true;
-		public bool isTrigger;
 		internal virtual Vector3 Center => Vector3.zero;
 		internal virtual Vector3 Size => Vector3.one;
 	}
@@ -32,7 +31,6 @@ namespace UnityEngine
 	{
 		public float length;
 		public bool loop;
-		public AnimationClip() { }
 		public AnimationClip(string name, float length, bool loop) { this.name = name; this.length = length; this.loop = loop; }
 	}
 
@@ -42,7 +40,6 @@ namespace UnityEngine
 		[NonSerialized] AnimationClip m_current;
 		[NonSerialized] float m_time;
 
-		public void AddClip(AnimationClip clip, string newName) { clip.name = newName; clips.Add(clip); }
 		public AnimationClip GetClip(string name) => clips.FirstOrDefault(c => c.name == name);
 		public bool Play(string animation)
 		{
@@ -53,7 +50,6 @@ namespace UnityEngine
 			return true;
 		}
 		public void CrossFade(string animation, float fadeLength = 0.3f) => Play(animation);
-		public void Stop() => m_current = null;
 		public bool IsPlaying(string name) => m_current != null && m_current.name == name;
 		public bool isPlaying => m_current != null;
 
@@ -67,15 +63,13 @@ namespace UnityEngine
 
 	public class AudioClip : Object
 	{
-		public AudioClip() { }
 		public AudioClip(string name) { this.name = name; }
 	}
 
 	public class AudioSource : Behaviour
 	{
 		public bool mute;
-		public AudioClip clip;
-		/// <summary>The clip last played, for the player to show.</summary>
+		/// <summary>The clip last played; none while muted.</summary>
 		[NonSerialized] public AudioClip lastPlayed;
 		public void PlayOneShot(AudioClip clip) { if (!mute) lastPlayed = clip; }
 	}

@@ -70,8 +70,7 @@ namespace UnityEngine
 			Time.BeginFrame();
 			Resume(c => c.wait is WaitForFixedUpdate && c.resumeFrame <= Time.frameCount);
 			MonoBehaviour[] all = s_behaviours.Where(Eligible).ToArray();
-			foreach (MonoBehaviour mb in all)
-				if (mb.live && !mb.started && !mb.destroyed) { mb.started = true; Callback(mb, "Start"); }
+			StartPending();
 			// The physics step comes after Start and before Update, as the engine's does: pairs that
 			// began or stopped overlapping by the last frame's moves send their trigger messages.
 			s_pairs = Physics.Triggers(s_pairs);
@@ -97,6 +96,23 @@ namespace UnityEngine
 			s_coroutines.RemoveAll(c => c.done);
 			s_behaviours.RemoveAll(b => b.destroyed);
 			s_scene.RemoveAll(g => g.destroyed);
+		}
+
+		/// <summary>Start of each live behaviour not started yet: the first thing of a frame, so the player
+		/// runs it before a command too, as no input reaches a script before its Start.</summary>
+		public static void StartPending()
+		{
+			foreach (MonoBehaviour mb in s_behaviours.Where(Eligible).ToArray())
+				if (mb.live && !mb.started && !mb.destroyed) { mb.started = true; Callback(mb, "Start"); }
+		}
+
+		/// <summary>What the engine does when the game quits: OnApplicationQuit, then OnDisable, of every live behaviour.</summary>
+		public static void Quit()
+		{
+			MonoBehaviour[] live = s_behaviours.Where(mb => mb.live && !mb.destroyed).ToArray();
+			foreach (MonoBehaviour mb in live) Callback(mb, "OnApplicationQuit");
+			foreach (MonoBehaviour mb in live)
+				if (mb.live && !mb.destroyed) { mb.live = false; Callback(mb, "OnDisable"); }
 		}
 
 		static bool Eligible(MonoBehaviour mb) => !mb.destroyed && !mb.gameObject.isAsset && (!EditMode || mb.GetType().IsDefined(typeof(ExecuteInEditMode), true));

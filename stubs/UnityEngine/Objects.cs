@@ -55,7 +55,6 @@ namespace UnityEngine
 		internal bool m_active = true, isAsset;
 		internal readonly Transform m_transform;
 
-		public GameObject() : this("New Game Object") { }
 		public GameObject(string name)
 		{
 			this.name = name;
@@ -91,13 +90,11 @@ namespace UnityEngine
 		}
 
 		public void SendMessage(string methodName) => SendMessage(methodName, null, SendMessageOptions.RequireReceiver);
-		public void SendMessage(string methodName, SendMessageOptions options) => SendMessage(methodName, null, options);
 		public void SendMessage(string methodName, object value, SendMessageOptions options = SendMessageOptions.RequireReceiver)
 		{
 			if (!Engine.Send(this, methodName, value) && options == SendMessageOptions.RequireReceiver)
 				Debug.LogError("SendMessage " + methodName + " has no receiver!");
 		}
-		public void SendMessageUpwards(string methodName, SendMessageOptions options) => SendMessageUpwards(methodName, null, options);
 		public void SendMessageUpwards(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver)
 		{
 			bool found = false;
@@ -111,7 +108,6 @@ namespace UnityEngine
 		public AudioSource audio => GetComponent<AudioSource>();
 		public Collider collider => GetComponent<Collider>();
 		public Renderer renderer => GetComponent<Renderer>();
-		public Camera camera => GetComponent<Camera>();
 
 		public static GameObject Find(string name) => Engine.Find(name, false);
 		public static GameObject[] FindGameObjectsWithTag(string tag) => Engine.Scene.Where(g => g.tag == tag && g.activeInHierarchy).ToArray();
@@ -123,10 +119,7 @@ namespace UnityEngine
 		public GameObject gameObject => m_gameObject;
 		public Transform transform => m_gameObject.transform;
 		public override string name { get => m_gameObject.name; set => m_gameObject.name = value; }
-		public string tag { get => m_gameObject.tag; set => m_gameObject.tag = value; }
-		public Component GetComponent(Type type) => m_gameObject.GetComponent(type);
 		public T GetComponent<T>() => m_gameObject.GetComponent<T>();
-		public T[] GetComponents<T>() => m_gameObject.GetComponents<T>();
 		public T GetComponentInChildren<T>() => m_gameObject.GetComponentInChildren<T>();
 		public T[] GetComponentsInChildren<T>(bool includeInactive = false) => m_gameObject.GetComponentsInChildren<T>(includeInactive);
 		public void SendMessage(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver) => m_gameObject.SendMessage(methodName, value, options);
@@ -135,7 +128,6 @@ namespace UnityEngine
 		public AudioSource audio => m_gameObject.audio;
 		public Collider collider => m_gameObject.collider;
 		public Renderer renderer => m_gameObject.renderer;
-		public Camera camera => m_gameObject.camera;
 	}
 
 	public class Behaviour : Component
@@ -177,7 +169,6 @@ namespace UnityEngine
 		}
 		public Coroutine StartCoroutine(IEnumerator routine) => Engine.StartCoroutine(this, routine, null);
 		public void StopCoroutine(string methodName) => Engine.StopCoroutines(this, methodName);
-		public void StopAllCoroutines() => Engine.StopCoroutines(this, null);
 		public void Invoke(string methodName, float time) => Engine.Invoke(this, methodName, time);
 		public static void print(object message) => Debug.Log(message);
 	}
@@ -226,7 +217,7 @@ namespace UnityEngine
 		public Vector3 localEulerAngles { get => localRotation.eulerAngles; set => localRotation = Quaternion.Euler(value); }
 		public Vector3 forward { get => rotation * Vector3.forward; set => rotation = Quaternion.LookRotation(value); }
 		public Vector3 up { get => rotation * Vector3.up; set => rotation = Quaternion.FromToRotation(Vector3.up, value); }
-		public Vector3 right { get => rotation * Vector3.right; set => rotation = Quaternion.FromToRotation(Vector3.right, value); }
+		public Vector3 right => rotation * Vector3.right;
 
 		public void Rotate(float x, float y, float z) => localRotation = localRotation * Quaternion.Euler(x, y, z);
 		public Vector3 TransformPoint(Vector3 p)
@@ -239,7 +230,6 @@ namespace UnityEngine
 			if (m_parent != null) p = m_parent.InverseTransformPoint(p);
 			return Div(Quaternion.Inverse(localRotation) * (p - localPosition), localScale);
 		}
-		public Transform Find(string path) => Engine.FindPath(this, path.Split('/'), 0, true);
 		static Vector3 Div(Vector3 a, Vector3 b) => new Vector3(b.x == 0 ? 0 : a.x / b.x, b.y == 0 ? 0 : a.y / b.y, b.z == 0 ? 0 : a.z / b.z);
 	}
 }

@@ -93,7 +93,6 @@ namespace UnityEngine
 		public static string GetString(string key, string defaultValue = "") => s_values.TryGetValue(key, out object v) && v is string s ? s : defaultValue;
 		public static void SetInt(string key, int value) => s_values[key] = value;
 		public static void SetFloat(string key, float value) => s_values[key] = value;
-		public static void SetString(string key, string value) => s_values[key] = value;
 
 		public static void Save()
 		{
@@ -107,19 +106,11 @@ namespace UnityEngine
 	{
 		static readonly HttpClient s_http = new HttpClient { Timeout = TimeSpan.FromSeconds(5) };
 		readonly System.Threading.Tasks.Task m_request;
-		public string url { get; }
 		public string text { get; private set; } = "";
-		public string error { get; private set; }
-		public bool isDone => m_request.IsCompleted;
 
 		public WWW(string url)
 		{
-			this.url = url;
-			m_request = s_http.GetStringAsync(url).ContinueWith(t =>
-			{
-				if (t.IsCompletedSuccessfully) text = t.Result;
-				else error = t.Exception?.GetBaseException().Message ?? "failed";
-			});
+			m_request = s_http.GetStringAsync(url).ContinueWith(t => { if (t.IsCompletedSuccessfully) text = t.Result; });
 		}
 
 		/// <summary>Waits for the reply (a coroutine that yields a WWW resumes in the next frame with it).</summary>
@@ -156,7 +147,5 @@ namespace UnityEngine.SocialPlatforms
 {
 	public interface IAchievement
 	{
-		string id { get; set; }
-		double percentCompleted { get; set; }
 	}
 }
