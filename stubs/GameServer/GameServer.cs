@@ -40,7 +40,7 @@ public static class GameServer
 				lock (scores) reply = Answer(context.Request, scores);
 				byte[] body = Encoding.UTF8.GetBytes(reply ?? "");
 				context.Response.StatusCode = reply == null ? 404 : 200;
-				if (reply != null) context.Response.OutputStream.Write(body, 0, body.Length);
+				context.Response.OutputStream.Write(body, 0, body.Length);
 				context.Response.Close();
 			}
 		}) { IsBackground = true }.Start();

@@ -4,17 +4,15 @@ using System;
 using System.Collections.Generic;
 using UnityEngine;
 
-public enum AndroidDialogResult { YES, NO, CLOSED }
+public enum AndroidDialogResult { YES, NO }
 
 public class CEvent
 {
-	public readonly string name;
 	public readonly object dispatcher;
 	public readonly object data;
 
-	public CEvent(string name, object dispatcher, object data)
+	public CEvent(object dispatcher, object data)
 	{
-		this.name = name;
 		this.dispatcher = dispatcher;
 		this.data = data;
 	}
@@ -49,6 +47,6 @@ public class AndroidDialog
 		if (current == this) current = null;
 		if (!m_listeners.ContainsKey(eventName)) return;
 		foreach (Action<CEvent> handler in m_listeners[eventName].ToArray())
-			handler(new CEvent(eventName, this, data));
+			handler(new CEvent(this, data));
 	}
 }

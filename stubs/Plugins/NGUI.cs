@@ -10,7 +10,7 @@ public class UILabel : MonoBehaviour
 
 public class UISprite : MonoBehaviour
 {
-	public enum FillDirection { Horizontal, Vertical, Radial90, Radial180, Radial360 }
+	public enum FillDirection { Horizontal, Radial360 }
 	public int width = 100;
 	public int height = 100;
 	public string spriteName = "";

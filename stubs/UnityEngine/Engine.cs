@@ -70,7 +70,7 @@ namespace UnityEngine
 			Time.BeginFrame();
 			Resume(c => c.wait is WaitForFixedUpdate && c.resumeFrame <= Time.frameCount);
 			MonoBehaviour[] all = s_behaviours.Where(Eligible).ToArray();
-			StartPending();
+			Start(all);
 			// The physics step comes after Start and before Update, as the engine's does: pairs that
 			// began or stopped overlapping by the last frame's moves send their trigger messages.
 			s_pairs = Physics.Triggers(s_pairs);
@@ -100,9 +100,11 @@ namespace UnityEngine
 
 		/// <summary>Start of each live behaviour not started yet: the first thing of a frame, so the player
 		/// runs it before a command too, as no input reaches a script before its Start.</summary>
-		public static void StartPending()
+		public static void StartPending() => Start(s_behaviours.Where(Eligible).ToArray());
+
+		static void Start(MonoBehaviour[] all)
 		{
-			foreach (MonoBehaviour mb in s_behaviours.Where(Eligible).ToArray())
+			foreach (MonoBehaviour mb in all)
 				if (mb.live && !mb.started && !mb.destroyed) { mb.started = true; Callback(mb, "Start"); }
 		}
 

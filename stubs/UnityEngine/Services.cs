@@ -28,7 +28,7 @@ namespace UnityEngine
 	}
 
 	public enum KeyCode { None, A, Space, PageUp, PageDown, LeftArrow, RightArrow, UpArrow, DownArrow, Escape, BackQuote }
-	public enum TouchPhase { Began, Moved, Stationary, Ended, Canceled }
+	public enum TouchPhase { Began, Moved, Ended, Canceled }
 
 	public struct Touch
 	{
