@@ -464,12 +464,9 @@ randomanimation=UnityEngine.Random.Range(0, 2);
 	}
 	
 	void OnApplicationQuit(){
-		// This allocates a fresh empty array before the loop, so the loop destroys only nulls.
-		StayObstacle = new GameObject[StayCountObstacle];
 		for(int i=0;i<StayObstacle.Length;i++){
 			Destroy(StayObstacle[i]);
 		}
-		MoveObstacle = new GameObject[MoveCountObstacle];
 		for(int i=0;i<MoveObstacle.Length;i++){
 			Destroy(MoveObstacle[i]);
 		}
@@ -836,10 +833,10 @@ foreach (RaycastHit hit in hits) {
 							Tv[0,k] = STAY;	
 							
 
-							Gv[1,k] = StayObstacle[dd];
-							if(Gv[0,k] != null) {
-								Gv[0,k].GetComponent<Obstacle>().nextObs = Gv[1,k].GetComponent<Obstacle>();
-								Gv[1,k].GetComponent<Obstacle>().prevObs = Gv[0,k].GetComponent<Obstacle>();
+							Gv[0,k] = StayObstacle[dd];
+							if(Gv[1,k] != null) {
+								Gv[1,k].GetComponent<Obstacle>().nextObs = Gv[0,k].GetComponent<Obstacle>();
+								Gv[0,k].GetComponent<Obstacle>().prevObs = Gv[1,k].GetComponent<Obstacle>();
 							}
 							
 							SetObstacle(StayObstacle[dd],current_step,k+1);
@@ -935,9 +932,9 @@ foreach (RaycastHit hit in hits) {
 								SetBonus(m_stars,ls+7,ls+12,starTrackIndexBegin, 0.2f);
 							}
 					}else{
-						SetBonus(m_stars,ls,4, starTrackIndexBegin, 0.2f);
+						SetBonus(m_stars,ls,ls+4, starTrackIndexBegin, 0.2f);
 						SetAngleBonus(m_stars,ls+6,3,starTrackIndexBegin, 0.6f);
-						SetBonus(m_stars,ls+8,4, starTrackIndexBegin, 0.2f);
+						SetBonus(m_stars,ls+8,ls+12, starTrackIndexBegin, 0.2f);
 					}
 
 				// создание моторол
@@ -982,6 +979,7 @@ foreach (RaycastHit hit in hits) {
 				
 				if(currentPathPoint>MaxTotalPath){
 					PlayerPrefs.SetInt("MaxTotalPath", (int)currentPathPoint);
+					MaxTotalPath = (int)currentPathPoint;
 
 		// Only a new record is posted, and only to the score endpoint when full statistics are
 		// switched off. Full statistics are sent on every run end whether or not it is a record.
@@ -1007,7 +1005,7 @@ foreach (RaycastHit hit in hits) {
 				GameObject.Find("UI Root (2D)/Camera/Anchor/Panel - EndGame/Score - Label/UILabel - Shop Count Keys").GetComponent<UILabel>().text=Shop.KeysCount.ToString();
 				
 				PlayerPrefs.SetInt("stars",Shop.gold);
-				PlayerPrefs.SetInt("max_path",(int)currentPathPoint);
+				if(PlayerPrefs.GetInt("max_path", 0) < (int)currentPathPoint) PlayerPrefs.SetInt("max_path",(int)currentPathPoint);
 				if(PlayerPrefs.GetInt("max_checkpoint", 0) < NChPoint) PlayerPrefs.SetInt("max_checkpoint",NChPoint);
 				
 				guipanel.SetActive(false);
@@ -1132,6 +1130,9 @@ foreach (RaycastHit hit in hits) {
 		CollisionCount = 0;
 		st_jumps_over_car = 0;
 		SideCollision = false;
+		ShowKeyChoice = false;
+		st_rockets = st_motos = st_elf_fly_times = st_rockets_fly = st_side_col = st_head_col = st_jumps_count = st_slide_count = st_slide_good = 0;
+		st_elf_fly_seconds = st_time_run = 0;
 		CountPrizes = 0;
 		CountStars = 0;
 		TimeOnRound = 15f;
@@ -1602,7 +1603,7 @@ StartCoroutine("HeadOnCollisionCoroutine",ob);
 			}
 
 			if(m_isSlideDown)
-				SlideUp(0);
+				StartCoroutine("SlideUp", 0f);
 			
 			m_isContactGround = false;
 			StartCoroutine("JumpCoroutine");
@@ -1630,7 +1631,7 @@ LocalAudio.audio.PlayOneShot(usualjump);
 			}
 
 			if(m_isSlideDown)
-				SlideUp(0);
+				StartCoroutine("SlideUp", 0f);
 			
 			m_isContactGround = false;
 			StartCoroutine("LongJumpCoroutine");

@@ -248,6 +248,10 @@ public class Obstacle : MonoBehaviour
 	{
 		yield return new WaitForSeconds(1.25f);
 		
+		m_trailerObstacle = Singleton<ObstacleGenerator>.Instance.GetTrailerObstacle(this);
+		if(m_trailerObstacle == null)
+			yield break;
+		
 		m_trailerObstacle.transform.position = pathPoint.transform.position;
 		m_trailerObstacle.transform.rotation = pathPoint.transform.rotation;
 		

@@ -87,6 +87,12 @@ public class ObstacleGenerator : Singleton<ObstacleGenerator>
 		
 		FillPull(obstaclePrefabs, 7);
 		FillPull(moveObstaclePrefabs, 8);
+		
+		for(int i = 0; i < m_starts.Length; ++i)
+		{
+			m_starts[i] = (GameObject)Instantiate(starPrefab.gameObject);
+			m_starts[i].SetActive(false);
+		}
 					
 		for(int i = 0; i < m_motorollers.Length; ++i)
 		{
@@ -421,11 +427,13 @@ public class ObstacleGenerator : Singleton<ObstacleGenerator>
 		// null is returned.
 		if(prefabs[obstacleIndex].moveType != Obstacle.MoveType.MT_MOVE || isImmediatelyCreateMoveObstacle)
 		{
-			// This path instantiates a new object rather than using the pool.
-			GameObject go = (GameObject)Instantiate(prefabs[obstacleIndex].gameObject);
+			// The copy is taken from the pool; when every copy is active nothing is placed.
+			_result = GetObstacleFromPull(prefabs[obstacleIndex].name);
 			
-			_result = go.GetComponent<Obstacle>();
-			
+			if(_result != null)
+			{
+			_result.gameObject.SetActive(true);
+			_result.Speed = prefabs[obstacleIndex].speed;
 			_result.transform.position = pathPoint.transform.position;				
 			_result.transform.rotation = pathPoint.transform.rotation;
 			
@@ -440,6 +448,7 @@ public class ObstacleGenerator : Singleton<ObstacleGenerator>
 			else
 			{
 				pathPoint.obstacles.Add(_result);
+			}
 			}
 		}
 		else
@@ -544,11 +553,13 @@ public class ObstacleGenerator : Singleton<ObstacleGenerator>
 		
 		if(obstacle.trailerPrefab != null)
 		{
-			// A trailer pool with no free copy returns null here, and the next line would then
-			// throw.
+			// A trailer pool with no free copy gives no trailer.
 			_result = GetObstacleFromPull(obstacle.trailerPrefab.name);	
+			if(_result != null)
+			{
 			_result.Speed = obstacle.speed;
 			SetObstacleTrack(_result, obstacle.trackIndex);
+			}
 		}
 		
 		return _result;

@@ -7,10 +7,17 @@ public class QuitController : MonoBehaviour
 	/// </summary>
 	private Character character;
 	private Shop shop;
+	private static QuitController instance;
 
 	private void Awake ()
 	{
-		// Kept alive across scene loads so Escape is handled in every scene by this one object.
+		// Kept alive across scene loads so Escape is handled in every scene by this one object; a
+		// copy that a scene loaded later brings is destroyed.
+		if (instance != null) {
+			Destroy (gameObject);
+			return;
+		}
+		instance = this;
 		DontDestroyOnLoad (gameObject);
 	}
 

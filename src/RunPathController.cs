@@ -37,6 +37,7 @@ public class RunPathController : MonoBehaviour {
 		if(m_length <= m_currLength)
 		{
 			m_length += speed  * Time.deltaTime;
+			all_distance_path += speed * Time.deltaTime;
 			
 			if(m_length <= m_currLength)
 			{
@@ -55,8 +56,6 @@ public class RunPathController : MonoBehaviour {
 		
 		
 		m_transform.forward = Vector3.Lerp(m_transform.forward, m_currentPath[1].forward, Time.deltaTime * speed * forwardRotateSpeed);
-		
-		all_distance_path += Time.deltaTime * speed * forwardRotateSpeed;
 	}
 	
 	/// <summary>

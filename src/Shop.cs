@@ -323,6 +323,7 @@ public class Shop : MonoBehaviour {
 			}
 		}
 		SaveShopState(ShopItemsData);
+		LoadShopState(ShopItemsData);
 		UpdateShop(ShopItemsData);
 		Debug.Log ("ReCount");
 	}
@@ -445,7 +446,7 @@ public class Shop : MonoBehaviour {
 		StoreBilling.purchaseFailedEvent -= purchaseFailedEvent;
 		// Stars are written on disable so a purchase is not lost when the object goes away.
 		PlayerPrefs.SetInt ("stars", gold);
-		PlayerPrefs.GetInt ("KeysCount", KeysCount);
+		PlayerPrefs.SetInt ("KeysCount", KeysCount);
 		
 	}
 	

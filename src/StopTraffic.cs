@@ -48,7 +48,8 @@ public class StopTraffic : MonoBehaviour {
 			| other.name == "Board_down"
 			| other.name == "Board_middle"
 	    ) {
-			// The speed before stopping is kept in temp_speed.
+			// The speed before stopping is kept in temp_speed, unless already stopped.
+			if(tempRP.speed > 0)
 			temp_speed = tempRP.speed;
 			tempRP.speed = 0f;
 		}
@@ -69,9 +70,8 @@ public class StopTraffic : MonoBehaviour {
 	
 	IEnumerator WalkContonue(float timefall) {
 		yield return new WaitForSeconds(timefall);
-		// Speed is put back to 1 here and in OnTriggerExit, not to the speed that was kept
-		// earlier.
-		tempRP.speed = 1f;
+		// Speed is put back to the one kept on entering, here and in OnTriggerExit.
+		tempRP.speed = temp_speed;
 		yield break;
 	}
 	
@@ -99,7 +99,7 @@ public class StopTraffic : MonoBehaviour {
 			| other.name == "Board_down"
 			| other.name == "Board_middle"
 	    ) {
-			tempRP.speed = 1f;
+			tempRP.speed = temp_speed;
 		}
 	}
 	

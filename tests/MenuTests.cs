@@ -57,11 +57,13 @@ public class MenuTests
 		Play.Do("press Shop ReCount");
 		Assert.Equal("0/4", Play.Label("Boost 0/Levels"));
 		Assert.Equal(500, Shop.gold);
-		// The refund lasts into the next session.
+		// The refund and the keys held last into the next session.
+		Shop.KeysCount = 2;
 		Program.End();
 		Program.Load("menu");
 		Play.Do("show Panel - Shop");
 		Assert.Equal("500", Play.Label("Panel - Shop/Score - Label/UILabel - Shop Count Stars"));
+		Assert.Equal("2", Play.Label("Panel - Shop/Score - Label/UILabel - Shop Count Keys"));
 	}
 
 	[Fact]

@@ -131,6 +131,19 @@ public class RunTests
 		Assert.True(vehicle.current_pos <= C.currentPathPoint - 5 + 1);
 	}
 
+	[Fact]
+	public void R5_ABoardHoldsItsLaneUntilPassedAndLinksToTheBoardBefore()
+	{
+		Play.Load("run", 4);
+		Engine.Frame();
+		typeof(Character).GetField("ObsProportional", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).SetValue(C, 100);
+		Play.Do("key Space");
+		Engine.Frame(150);
+		Obstacle[] boards = (Object.FindObjectsOfType(typeof(Obstacle)) as Obstacle[]).Where(o => o.name.StartsWith("Board")).ToArray();
+		Assert.Equal(boards.Length, boards.Select(b => (b.trackIndex, b.current_position)).Distinct().Count());
+		Assert.Contains(boards, b => b.prevObs != null && b.prevObs.trackIndex == b.trackIndex && b.prevObs.current_position < b.current_position);
+	}
+
 	/// <summary>The stars of the first star row, with every row generated (density 100).</summary>
 	static Obstacle[] FirstStars(int seed, bool boardInTheMiddleLane)
 	{
@@ -155,9 +168,9 @@ public class RunTests
 		Assert.Equal(new float[] { 60, 62, 64, 66, 67, 69, 71 }, hop.Select(o => o.current_position));
 		Assert.Equal(new[] { 0f, 0f, 0f, -0.5f, -1f, -1f, -1f }, hop.Select(o => Offset(o).x));
 		Obstacle[] arc = FirstStars(8, true);
-		Assert.Equal(new float[] { 63, 64, 65, 66, 67, 68, 69 }, arc.Select(o => o.current_position));
-		Assert.Equal(0.8f, Offset(arc[3]).y, 3);
-		Assert.Equal(0.2f, Offset(arc[0]).y, 3);
+		Assert.Equal(new float[] { 60, 62, 63, 64, 65, 66, 67, 68, 68, 69, 70 }, arc.Select(o => o.current_position));
+		Assert.Equal(0.8f, Offset(arc[5]).y, 3);
+		Assert.Equal(0.2f, Offset(arc[2]).y, 3);
 	}
 
 	[Fact]
@@ -260,7 +273,7 @@ public class RunTests
 		Assert.True(board.GetComponent<Obstacle>().fall.IsPlaying("Fall"));
 		Engine.Frame(46);
 		Assert.False(board.activeSelf);
-		Assert.Equal(1f, jeep.Speed);
+		Assert.Equal(2f, jeep.Speed);
 	}
 
 	[Fact]
@@ -426,6 +439,25 @@ public class RunTests
 		for (int i = 1; i < generator.activeLocation.Count; i++)
 			Assert.True(Vector3.Distance(generator.activeLocation[i].transform.position, generator.activeLocation[i - 1].target.position) < 0.01f);
 		Assert.False(C.IsEndGame);
+	}
+
+	[Fact]
+	public void R14_AReplayedRunCountsAfreshAndAShorterOneKeepsTheRecord()
+	{
+		Play.Run(2, () => { PlayerPrefs.SetInt("KeysCount", 2); PlayerPrefs.SetInt("max_path", 1000); });
+		Play.Do("key UpArrow");
+		Assert.True(Play.Until(() => Play.Find("Panel - Key").activeSelf, 150));
+		Play.Do("press Desher KeyResume");
+		EndTheRun();
+		int record = PlayerPrefs.GetInt("MaxTotalPath");
+		Play.Do("press Desher ReplayGame");
+		Character.TimeToFinish = 0.9f;
+		Engine.Frame();
+		Assert.True(Play.Find("Panel - Key").activeSelf);
+		Play.Do("press Desher KeyResume");
+		string output = Play.Output(EndTheRun);
+		Assert.Contains("&jumps_count=0&", output);
+		Assert.Equal(record, PlayerPrefs.GetInt("MaxTotalPath"));
 	}
 
 	[Fact]

@@ -124,5 +124,34 @@ public class ToolTests
 		Assert.False(placed[0].gameObject.activeSelf);
 		for (int i = 0; i < 5; i++) generator.ObstacleInit(generator.obstaclePrefabs[0], point, 2);
 		Assert.Null(generator.GetObstacleFromPull("GenBoard"));
+		// A pool with no free copy gives no trailer, and nothing throws.
+		placed[0].trailerPrefab = generator.obstaclePrefabs[0];
+		Assert.Null(generator.GetTrailerObstacle(placed[0]));
+	}
+
+	[Fact]
+	public void T7_ObstacleGeneratorReusesItsPooledCopiesForStarsVehiclesAndTrailers()
+	{
+		Play.Load("run");
+		Engine.Frame();
+		ObstacleGenerator generator = ObstacleGenerator.Instance;
+		PathPoint point = GeneratorLocation.Instance.path[10];
+		GameObject star = generator.GetStar();
+		Assert.Equal("GenStar(Clone)", star.name);
+		Assert.False(star.activeSelf);
+		Obstacle vehicle = generator.ObstacleInitFromArray(generator.moveObstaclePrefabs, point, 2, true);
+		generator.FreeObstacle(vehicle);
+		Assert.Same(vehicle, generator.ObstacleInitFromArray(generator.moveObstaclePrefabs, point, 3, true));
+		Assert.Equal(3, vehicle.trackIndex);
+		// A vehicle with a trailer prefab, placed on the track, brings a pooled trailer onto its path point.
+		Obstacle jeep = generator.GetObstacleFromPull("GenJeep");
+		jeep.trailerPrefab = generator.moveObstaclePrefabs[0];
+		Play.Runner.SetObstacle(jeep.gameObject, 30, 2);
+		Engine.Frame(40);
+		Obstacle trailer = Play.Field<Obstacle>(jeep, "m_trailerObstacle");
+		Assert.True(trailer != null && trailer != jeep && trailer.gameObject.activeSelf);
+		Assert.Equal("GenJeep(Clone)", trailer.name);
+		Assert.Equal(2, trailer.trackIndex);
+		Assert.Equal(jeep.Speed, trailer.Speed);
 	}
 }
