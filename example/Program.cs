@@ -35,9 +35,11 @@ public static class Program
 		return 0;
 	}
 
-	/// <summary>The end of a session: the engine's quitting, then the preferences saved.</summary>
+	/// <summary>The end of a session: the engine's quitting, then the preferences saved. The engine
+	/// quits only after a first frame, so Starts still pending run before it.</summary>
 	public static void End()
 	{
+		Engine.StartPending();
 		Engine.Quit();
 		PlayerPrefs.Save();
 	}
