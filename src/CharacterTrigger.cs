@@ -100,7 +100,7 @@ public	class	CharacterTrigger	:	MonoBehaviour {
 						Character.CurrentRocketCount++;
 						// Filled against MaxRocketCount, so with 2 of a max 4 the slider reads
 						// 0.5.
-						roketSlider.sliderValue = (float)Character.CurrentRocketCount / (float)Shop.MaxRocketCount;
+						roketSlider.sliderValue = (float)Character.CurrentRocketCount / Shop.MaxRocketCount;
 					}
 				}
 				else {
@@ -223,15 +223,15 @@ public	class	CharacterTrigger	:	MonoBehaviour {
 					// 13 take about 0.083, reaching 1 after 4, 8 or 12 jumps.
 					elfSlider.numberOfSteps = 5;
 					// A full slider is not incremented further.
-					elfSlider.sliderValue += (elfSlider.sliderValue == 1) ? 0.0f : (float)1/(float)4;					
+					elfSlider.sliderValue += (elfSlider.sliderValue == 1) ? 0.0f : 1f/4;					
 					break;
 				case 1:
 					elfSlider.numberOfSteps = 9;
-					elfSlider.sliderValue += (elfSlider.sliderValue == 1) ? 0.0f : (float)0.5/(float)4;	
+					elfSlider.sliderValue += (elfSlider.sliderValue == 1) ? 0.0f : 0.5f/4;	
 					break;
 				case 2:
 					elfSlider.numberOfSteps = 13;
-					elfSlider.sliderValue += (elfSlider.sliderValue == 1) ? 0.0f : (float)0.333333333/(float)4;
+					elfSlider.sliderValue += (elfSlider.sliderValue == 1) ? 0.0f : 0.333333333f/4;
 					break;
 				}
 			}

@@ -16,19 +16,19 @@ public class ResolutionAdapt : MonoBehaviour
 		// 1080 high gives 270.
 		ScoreSprite.width = Screen.width;
 		ScoreSprite.height = Screen.height / 4;
-		ScoreSprite.gameObject.GetComponent<BoxCollider> ().size = new Vector3 (Screen.width, (float)(Screen.height / 4), 0);
+		ScoreSprite.gameObject.GetComponent<BoxCollider> ().size = new Vector3 (Screen.width, Screen.height / 4, 0);
 
 		PlaySprite.width = Screen.width;
 		PlaySprite.height = Screen.height / 4;
-		PlaySprite.gameObject.GetComponent<BoxCollider> ().size = new Vector3 (Screen.width, (float)(Screen.height / 4), 0);
+		PlaySprite.gameObject.GetComponent<BoxCollider> ().size = new Vector3 (Screen.width, Screen.height / 4, 0);
 
 		ShopSprite.width = Screen.width;
 		ShopSprite.height = Screen.height / 4;
-		ShopSprite.gameObject.GetComponent<BoxCollider> ().size = new Vector3 (Screen.width, (float)(Screen.height / 4), 0);
+		ShopSprite.gameObject.GetComponent<BoxCollider> ().size = new Vector3 (Screen.width, Screen.height / 4, 0);
 
 		AuthorsSprite.width = Screen.width;
 		AuthorsSprite.height = Screen.height / 4;
-		AuthorsSprite.gameObject.GetComponent<BoxCollider> ().size = new Vector3 (Screen.width, (float)(Screen.height / 4), 0);
+		AuthorsSprite.gameObject.GetComponent<BoxCollider> ().size = new Vector3 (Screen.width, Screen.height / 4, 0);
 	}
 
 	// Update is called once per frame

@@ -391,7 +391,7 @@ public class Shop : MonoBehaviour {
 		}
 		
 		// Stars and levels are saved even when the purchase did not happen.
-		PlayerPrefs.SetInt ("stars", (int)gold);
+		PlayerPrefs.SetInt ("stars", gold);
 		
 		SaveShopState(ShopItemsData);		
 		UpdateShop(ShopItemsData);
@@ -414,7 +414,7 @@ public class Shop : MonoBehaviour {
 			gold -= numCostItem;
 		}
 		
-		PlayerPrefs.SetInt ("stars", (int)gold);
+		PlayerPrefs.SetInt ("stars", gold);
 		
 		SaveShopState(ShopItemsData);		
 		UpdateShop(ShopItemsData);
