@@ -173,9 +173,6 @@ float last_distance=0f;
 		m_activeLocations.RemoveAt(0);
 		l.gameObject.active = false;
 		l.gameObject.SetActiveRecursively(false);
-		
-		int index = System.Convert.ToInt32(l.parametres["index"]);
-		int count = System.Convert.ToInt32(l.parametres["count"]);
 	}
 	
 	public Location GetLast()

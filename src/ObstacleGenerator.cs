@@ -180,8 +180,6 @@ public class ObstacleGenerator : Singleton<ObstacleGenerator>
 	{
 		bool needNewScheme = false;
 		
-		Obstacle moveObstacle = null;		
-		
 		if(m_currentSchemes == null)
 		{
 			needNewScheme = true;

@@ -87,8 +87,6 @@ public class RunPathController : MonoBehaviour {
 			
 			if(c> 0)
 			{
-				float tmp_overLength = overLength;
-				
 				for(int i=0; i< c ; i++)
 				{
 					overLength = overLength - length;

@@ -401,17 +401,12 @@ public class Shop : MonoBehaviour {
 	{
 		bool success = false;
 		
-		int idInListItem = s.idItemInList;
-
-		int numCostItem = cost;
-
-		
 		// As in Buy, the stars must cover the cost, and no level changes here.
-		if(gold >= numCostItem)
+		if(gold >= cost)
 		{
 			AchLoad("desher_fb", 100.0f);
 			success = true;
-			gold -= numCostItem;
+			gold -= cost;
 		}
 		
 		PlayerPrefs.SetInt ("stars", gold);

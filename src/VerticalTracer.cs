@@ -97,8 +97,6 @@ public class	VerticalTracer	:	MonoBehaviour {
 		
 		Ray				ray							=	new Ray();
 		
-		int				indexHit					=	0;
-		
 		m_isRunUp = true;
 
 		while (true) {
@@ -157,8 +155,6 @@ public class	VerticalTracer	:	MonoBehaviour {
 	public	IEnumerator	PickingRoofCoroutine() {
 		
 		Ray				ray							=	new Ray();
-		
-		int				indexHit					=	0;
 		
 		m_isRunUp = true;
 		
