@@ -409,7 +409,7 @@ randomanimation=UnityEngine.Random.Range(0, 2);
 		
 
 			Dv[0,0] = Dv[0,1] = Dv[0,2] = Dv[1,0] = Dv[1,1] = Dv[1,2] = 0;
-			Tv[0,0] = Tv[0,1] = Tv[0,2] = Tv[1,0] = Tv[1,1] = Tv[1,2] = '-';
+			Tv[0,0] = Tv[0,1] = Tv[0,2] = Tv[1,0] = Tv[1,1] = Tv[1,2] = EMPTY;
 			Gv[0,0] = Gv[0,1] = Gv[0,2] = Gv[1,0] = Gv[1,1] = Gv[1,2] = null;
 		
 		
@@ -807,8 +807,8 @@ foreach (RaycastHit hit in hits) {
 						// Dv, Tv and Gv are 2x3 grids per lane k. Row 0 holds the pending obstacle
 						// ahead, while row 1 holds the one already passed inside the visibility
 						// horizon. Tv uses MOVE, STAY or EMPTY, and a lane spawns only when row 0
-						// is empty ('-' with distance 0).
-						if(Dv[0,k]==0 && Tv[0,k]=='-'){
+						// is empty (EMPTY with distance 0).
+						if(Dv[0,k]==0 && Tv[0,k]==EMPTY){
 						int indA = ((k==1)?2:1);
 						int indB = ((k==1)?0:1);
 						// The spawn gap is drawn between the other lanes' last passed distance
@@ -886,7 +886,7 @@ foreach (RaycastHit hit in hits) {
 							}
 						}
 						}
-					else if(Gv[0,k]==null){Dv[0,k]=0;Tv[0,k]='-';}
+					else if(Gv[0,k]==null){Dv[0,k]=0;Tv[0,k]=EMPTY;}
 					else	{
 						// Row 0 distance is recomputed each frame as the object's position
 						// relative to the horizon (currentPathPoint+Hv). Once it goes negative the
@@ -898,7 +898,7 @@ foreach (RaycastHit hit in hits) {
 							Dv[1,k]=-Dv[0,k];
 							Dv[0,k] = 0;
 							Tv[1,k] = Tv[0,k];
-							Tv[0,k] = '-';
+							Tv[0,k] = EMPTY;
 
 							Gv[1,k] = Gv[0,k];
 							Gv[0,k] = null;
@@ -1149,7 +1149,7 @@ foreach (RaycastHit hit in hits) {
 		SetObstacle(CheckPointObstacle,40,2);
 		
 		Dv[0,0] = Dv[0,1] = Dv[0,2] = Dv[1,0] = Dv[1,1] = Dv[1,2] = 0;
-		Tv[0,0] = Tv[0,1] = Tv[0,2] = Tv[1,0] = Tv[1,1] = Tv[1,2] = '-';
+		Tv[0,0] = Tv[0,1] = Tv[0,2] = Tv[1,0] = Tv[1,1] = Tv[1,2] = EMPTY;
 		Gv[0,0] = Gv[0,1] = Gv[0,2] = Gv[1,0] = Gv[1,1] = Gv[1,2] = null;
 
 		guipanel.SetActive(true);
