@@ -43,7 +43,7 @@ public class ObstacleGenerator : Singleton<ObstacleGenerator>
 	
 	Dictionary<string, List<Obstacle> > m_obstaclePull = new Dictionary<string, List<Obstacle> >();
 	
-	GameObject[] m_starts = new GameObject[80];
+	GameObject[] m_stars = new GameObject[80];
 	Obstacle[] m_motorollers = new Obstacle[6];
 	Obstacle[] m_rokets = new Obstacle[6];
 
@@ -88,10 +88,10 @@ public class ObstacleGenerator : Singleton<ObstacleGenerator>
 		FillPull(obstaclePrefabs, 7);
 		FillPull(moveObstaclePrefabs, 8);
 		
-		for(int i = 0; i < m_starts.Length; ++i)
+		for(int i = 0; i < m_stars.Length; ++i)
 		{
-			m_starts[i] = (GameObject)Instantiate(starPrefab.gameObject);
-			m_starts[i].SetActive(false);
+			m_stars[i] = (GameObject)Instantiate(starPrefab.gameObject);
+			m_stars[i].SetActive(false);
 		}
 					
 		for(int i = 0; i < m_motorollers.Length; ++i)
@@ -240,11 +240,11 @@ public class ObstacleGenerator : Singleton<ObstacleGenerator>
 	
 	public GameObject GetStar()
 	{
-		for(int i = 0; i < m_starts.Length; ++i)
+		for(int i = 0; i < m_stars.Length; ++i)
 		{
-			if(!m_starts[i].activeSelf )
+			if(!m_stars[i].activeSelf )
 			{
-				return m_starts[i];
+				return m_stars[i];
 			}
 		}
 		
