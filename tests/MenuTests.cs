@@ -1,4 +1,4 @@
-// The menu scene's jobs (M1-M5), played through the scene the player builds, with the game server
+// The menu scene's jobs, played through the scene the player builds, with the game server
 // stand-in running in-process.
 using System.Net.Http;
 using UnityEngine;
@@ -9,7 +9,7 @@ public class MenuTests
 	static string Buy(string item) => Play.Label("Panel - Shop/" + item + "/Buy");
 
 	[Fact]
-	public void M1_ButtonsTakeTheScreenWidthAndAQuarterOfItsHeightAndTimeRunsAgain()
+	public void ButtonsTakeTheScreenWidthAndAQuarterOfItsHeightAndTimeRunsAgain()
 	{
 		Time.timeScale = 0;
 		Screen.width = 800;
@@ -24,7 +24,7 @@ public class MenuTests
 	}
 
 	[Fact]
-	public void M2_TheScorePanelShowsTheTopFiveAndTheOwnRankFromTheServer()
+	public void TheScorePanelShowsTheTopFiveAndTheOwnRankFromTheServer()
 	{
 		using (HttpClient http = new HttpClient())
 			for (int i = 1; i <= 6; i++)
@@ -41,7 +41,7 @@ public class MenuTests
 	}
 
 	[Fact]
-	public void M3_ABoostIsBoughtWithEnoughStarsAndRecordedOnTheServer()
+	public void ABoostIsBoughtWithEnoughStarsAndRecordedOnTheServer()
 	{
 		Play.Load("menu", 1, () => PlayerPrefs.SetInt("stars", 500));
 		Play.Do("show Panel - Shop");
@@ -67,7 +67,7 @@ public class MenuTests
 	}
 
 	[Fact]
-	public void M3_StarsExactlyAtThePriceBuy()
+	public void StarsExactlyAtThePriceBuy()
 	{
 		Play.Load("menu", 1, () => PlayerPrefs.SetInt("stars", 110));
 		Engine.Frame();
@@ -78,7 +78,7 @@ public class MenuTests
 	}
 
 	[Fact]
-	public void M3_NoAdsBoughtWithStarsStopsTheAds()
+	public void NoAdsBoughtWithStarsStopsTheAds()
 	{
 		Play.Load("menu", 1, () => PlayerPrefs.SetInt("stars", 20000));
 		Play.Do("click No Ads");
@@ -93,7 +93,7 @@ public class MenuTests
 	}
 
 	[Fact]
-	public void M3_AStorePackAnswersUnpaidAndCreditsNothing()
+	public void AStorePackAnswersUnpaidAndCreditsNothing()
 	{
 		Play.Load("menu", 1, () => { PlayerPrefs.SetInt("stars", 5); PlayerPrefs.SetInt("StarsAdd", 2); });
 		Play.Do("show Panel - Shop");
@@ -105,7 +105,7 @@ public class MenuTests
 	}
 
 	[Fact]
-	public void M4_EscapeClosesASubPanelThenAsksToQuit()
+	public void EscapeClosesASubPanelThenAsksToQuit()
 	{
 		Play.Load("menu");
 		Engine.Frame();
@@ -125,7 +125,7 @@ public class MenuTests
 	}
 
 	[Fact]
-	public void M5_AchievementsAreReportedAndRefusedWithNobodySignedIn()
+	public void AchievementsAreReportedAndRefusedWithNobodySignedIn()
 	{
 		Play.Load("menu", 1, () => PlayerPrefs.SetInt("stars", 500));
 		Engine.Frame();

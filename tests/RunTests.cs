@@ -1,4 +1,4 @@
-// The run scene's jobs (R1-R18), played through the scene the player builds.
+// The run scene's jobs, played through the scene the player builds.
 using System.Linq;
 using UnityEngine;
 using Xunit;
@@ -29,7 +29,7 @@ public class RunTests
 	}
 
 	[Fact]
-	public void R1_TheDistanceGrowsAndLocationsComeAndGo()
+	public void TheDistanceGrowsAndLocationsComeAndGo()
 	{
 		Play.Run();
 		GeneratorLocation generator = GeneratorLocation.Instance;
@@ -46,7 +46,7 @@ public class RunTests
 	}
 
 	[Fact]
-	public void R2_SpaceOrADoubleTapStartsAndPageKeysChangeTheSpeed()
+	public void SpaceOrADoubleTapStartsAndPageKeysChangeTheSpeed()
 	{
 		Play.Load("run");
 		Engine.Frame(10);
@@ -63,7 +63,7 @@ public class RunTests
 	}
 
 	[Fact]
-	public void R3_LeftRightAndSwipesChangeLaneUnlessAVehicleBlocks()
+	public void LeftRightAndSwipesChangeLaneUnlessAVehicleBlocks()
 	{
 		Play.Run();
 		Play.Do("key LeftArrow");
@@ -83,7 +83,7 @@ public class RunTests
 	}
 
 	[Fact]
-	public void R4_UpJumpsAndLandsDownSlidesThenTheRunGoesOn()
+	public void UpJumpsAndLandsDownSlidesThenTheRunGoesOn()
 	{
 		Play.Run();
 		Play.Do("key UpArrow");
@@ -119,7 +119,7 @@ public class RunTests
 	}
 
 	[Fact]
-	public void R5_BoardsAndVehiclesSpawnAheadPerLaneAndHideFiveBehind()
+	public void BoardsAndVehiclesSpawnAheadPerLaneAndHideFiveBehind()
 	{
 		Play.Run(4);
 		Engine.Frame(120);
@@ -132,7 +132,7 @@ public class RunTests
 	}
 
 	[Fact]
-	public void R5_ABoardHoldsItsLaneUntilPassedAndLinksToTheBoardBefore()
+	public void ABoardHoldsItsLaneUntilPassedAndLinksToTheBoardBefore()
 	{
 		Play.Load("run", 4);
 		Engine.Frame();
@@ -159,7 +159,7 @@ public class RunTests
 	static Vector3 Offset(Obstacle star) => star.transform.GetChild(0).localPosition;
 
 	[Fact]
-	public void R6_StarsRunStraightHopALaneOrArcOverABoard()
+	public void StarsRunStraightHopALaneOrArcOverABoard()
 	{
 		Obstacle[] straight = FirstStars(8, false);
 		Assert.Equal(new float[] { 60, 62, 64, 66, 68, 70 }, straight.Select(o => o.current_position));
@@ -174,7 +174,7 @@ public class RunTests
 	}
 
 	[Fact]
-	public void R6_PrizesScootersAndRocketsArePlacedAndStarsSpin()
+	public void PrizesScootersAndRocketsArePlacedAndStarsSpin()
 	{
 		Play.Run(1);
 		Assert.True(Play.Until(() => Object.FindObjectOfType<Prize>() != null, 100));
@@ -187,7 +187,7 @@ public class RunTests
 	}
 
 	[Fact]
-	public void R7_StarPrizeScooterAndRocketPickups()
+	public void StarPrizeScooterAndRocketPickups()
 	{
 		Play.Run(2);
 		GameObject star = Bonus(C.starPrefab, 6, 2);
@@ -206,7 +206,7 @@ public class RunTests
 	}
 
 	[Fact]
-	public void R7_WithRocketsBoughtAPickedRocketIsStoredUntilPushRocket()
+	public void WithRocketsBoughtAPickedRocketIsStoredUntilPushRocket()
 	{
 		Play.Run(2, () => PlayerPrefs.SetInt("1", 1));
 		Bonus(C.roketPrefab, 6, 2);
@@ -219,7 +219,7 @@ public class RunTests
 	}
 
 	[Fact]
-	public void R8_AVehicleHeadOnStunsTheRunnerForTwoSecondsAndIsKnockedBack()
+	public void AVehicleHeadOnStunsTheRunnerForTwoSecondsAndIsKnockedBack()
 	{
 		Play.Run(2);
 		Obstacle jeep = Place(C.moveObstaclePrefabs[0], 16, 2);
@@ -235,7 +235,7 @@ public class RunTests
 	}
 
 	[Fact]
-	public void R8_ABoardIsSlidUnderOrHit()
+	public void ABoardIsSlidUnderOrHit()
 	{
 		Play.Run(2);
 		GameObject[] boards = Play.Field<GameObject[]>(C, "StayObstacle");
@@ -252,7 +252,7 @@ public class RunTests
 	}
 
 	[Fact]
-	public void R8_ASideCollisionWhileChangingLane()
+	public void ASideCollisionWhileChangingLane()
 	{
 		Play.Run(2);
 		Obstacle jeep = Place(C.moveObstaclePrefabs[0], 8, 1);
@@ -262,7 +262,7 @@ public class RunTests
 	}
 
 	[Fact]
-	public void R8_TrafficStopsBehindABoardAndTheBoardFalls()
+	public void TrafficStopsBehindABoardAndTheBoardFalls()
 	{
 		Play.Run(2);
 		Character.TimeToFinish = 60;
@@ -277,7 +277,7 @@ public class RunTests
 	}
 
 	[Fact]
-	public void R9_TheRunnerRunsUpOntoATruckRoof()
+	public void TheRunnerRunsUpOntoATruckRoof()
 	{
 		Play.Run(2);
 		Character.TimeToFinish = 60;
@@ -293,7 +293,7 @@ public class RunTests
 	}
 
 	[Fact]
-	public void R10_ScooterAndRocketRunTheirSecondsThenRunningIsNormal()
+	public void ScooterAndRocketRunTheirSecondsThenRunningIsNormal()
 	{
 		Play.Run(2);
 		C.enabled = false;
@@ -313,7 +313,7 @@ public class RunTests
 	}
 
 	[Fact]
-	public void R10_JumpsOverCarsChargeTheElfThatFliesItsSeconds()
+	public void JumpsOverCarsChargeTheElfThatFliesItsSeconds()
 	{
 		Play.Run(2);
 		Character.TimeToFinish = 60;
@@ -338,7 +338,7 @@ public class RunTests
 	}
 
 	[Fact]
-	public void R10_ALongJumpOutsideNormalRunning()
+	public void ALongJumpOutsideNormalRunning()
 	{
 		Play.Run(2);
 		Character.TimeToFinish = 60;
@@ -349,7 +349,7 @@ public class RunTests
 	}
 
 	[Fact]
-	public void R11_TheCheckpointIsReachedInTimeAndAddsTime()
+	public void TheCheckpointIsReachedInTimeAndAddsTime()
 	{
 		Play.Run(2, () => PlayerPrefs.SetInt("6", 3));
 		Engine.Frame();
@@ -364,7 +364,7 @@ public class RunTests
 	}
 
 	[Fact]
-	public void R11_AKeyIsOfferedBelowTheBestPathAndBuysTime()
+	public void AKeyIsOfferedBelowTheBestPathAndBuysTime()
 	{
 		Play.Run(2, () => { PlayerPrefs.SetInt("KeysCount", 1); PlayerPrefs.SetInt("max_path", 1000); });
 		Assert.True(Play.Until(() => Play.Find("Panel - Key").activeSelf, 150));
@@ -384,7 +384,7 @@ public class RunTests
 	}
 
 	[Fact]
-	public void R12_TheEndOfARunFillsTheEndPanelSavesAndReports()
+	public void TheEndOfARunFillsTheEndPanelSavesAndReports()
 	{
 		Play.Run(2);
 		string output = Play.Output(() => { EndTheRun(); Engine.Frame(25); });
@@ -400,7 +400,7 @@ public class RunTests
 	}
 
 	[Fact]
-	public void R13_PauseShowsTheScoresAndEscapeToggles()
+	public void PauseShowsTheScoresAndEscapeToggles()
 	{
 		Play.Run(2);
 		Engine.Frame(30);
@@ -419,7 +419,7 @@ public class RunTests
 	}
 
 	[Fact]
-	public void R14_ReplayRestartsAtTheFirstLocation()
+	public void ReplayRestartsAtTheFirstLocation()
 	{
 		Play.Run(1);
 		GeneratorLocation generator = GeneratorLocation.Instance;
@@ -442,7 +442,7 @@ public class RunTests
 	}
 
 	[Fact]
-	public void R14_AReplayedRunCountsAfreshAndAShorterOneKeepsTheRecord()
+	public void AReplayedRunCountsAfreshAndAShorterOneKeepsTheRecord()
 	{
 		Play.Run(2, () => { PlayerPrefs.SetInt("KeysCount", 2); PlayerPrefs.SetInt("max_path", 1000); });
 		Play.Do("key UpArrow");
@@ -461,7 +461,7 @@ public class RunTests
 	}
 
 	[Fact]
-	public void R15_TheShopFromTheEndPanelAndBack()
+	public void TheShopFromTheEndPanelAndBack()
 	{
 		Play.Run(2);
 		EndTheRun();
@@ -473,7 +473,7 @@ public class RunTests
 	}
 
 	[Fact]
-	public void R16_TheCameraFollowsAndWidensInFastRuns()
+	public void TheCameraFollowsAndWidensInFastRuns()
 	{
 		Play.Run(2);
 		Character.TimeToFinish = 60;
@@ -490,7 +490,7 @@ public class RunTests
 	}
 
 	[Fact]
-	public void R17_SoundFollowsTheSavedPreference()
+	public void SoundFollowsTheSavedPreference()
 	{
 		Play.Run(1, () => PlayerPrefs.SetInt("Sound state", 0));
 		Play.Do("key UpArrow");
@@ -501,7 +501,7 @@ public class RunTests
 	}
 
 	[Fact]
-	public void R18_BackQuoteTogglesTheTuningLabels()
+	public void BackQuoteTogglesTheTuningLabels()
 	{
 		Play.Run(2);
 		Assert.DoesNotContain("GUI:", Play.Do("print"));

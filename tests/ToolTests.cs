@@ -1,4 +1,4 @@
-// Editor tools (T1-T4) in the editor scene, and the remaining components (T5-T7) in the run scene.
+// Editor tools in the editor scene, and the remaining components in the run scene.
 using System.Linq;
 using UnityEngine;
 using Xunit;
@@ -12,7 +12,7 @@ public class ToolTests
 	}
 
 	[Fact]
-	public void T1_GeneratorPivotsDropsPointsOntoTheGroundAndDeletesThem()
+	public void GeneratorPivotsDropsPointsOntoTheGroundAndDeletesThem()
 	{
 		Play.Load("editor");
 		Set("Pivots GeneratorPivots isGenerate true");
@@ -27,7 +27,7 @@ public class ToolTests
 	}
 
 	[Fact]
-	public void T2_LocationPartSetupRebuildsThePieceFromTheModel()
+	public void LocationPartSetupRebuildsThePieceFromTheModel()
 	{
 		Play.Load("editor");
 		Set("LocationSetup LocationPartSetup enabled true");
@@ -46,7 +46,7 @@ public class ToolTests
 	}
 
 	[Fact]
-	public void T3_CharacterSetupLeavesExactlyTheNewModel()
+	public void CharacterSetupLeavesExactlyTheNewModel()
 	{
 		Play.Load("editor");
 		Set("CharacterSetupTool CharacterSetup enabled true");
@@ -57,7 +57,7 @@ public class ToolTests
 	}
 
 	[Fact]
-	public void T4_AxisTestSetsOneAxisAndReadsTheOtherBack()
+	public void AxisTestSetsOneAxisAndReadsTheOtherBack()
 	{
 		Play.Load("editor");
 		AxisTest axis = Play.Find("AxisTest").GetComponent<AxisTest>();
@@ -73,7 +73,7 @@ public class ToolTests
 	}
 
 	[Fact]
-	public void T5_TweenTestReachesItsPointInFourTenths()
+	public void TweenTestReachesItsPointInFourTenths()
 	{
 		Play.Load("run");
 		Transform tween = Play.Find("TweenTest").transform;
@@ -85,7 +85,7 @@ public class ToolTests
 	}
 
 	[Fact]
-	public void T6_PullManagerFillsItsPoolAtStartAndHandsOutInactiveCopies()
+	public void PullManagerFillsItsPoolAtStartAndHandsOutInactiveCopies()
 	{
 		Play.Load("run");
 		Engine.Frame();
@@ -101,7 +101,7 @@ public class ToolTests
 	}
 
 	[Fact]
-	public void T7_ObstacleGeneratorPlacesSchemeObstaclesOnAPointAndLane()
+	public void ObstacleGeneratorPlacesSchemeObstaclesOnAPointAndLane()
 	{
 		Play.Load("run");
 		Engine.Frame();
@@ -130,7 +130,7 @@ public class ToolTests
 	}
 
 	[Fact]
-	public void T7_ObstacleGeneratorReusesItsPooledCopiesForStarsVehiclesAndTrailers()
+	public void ObstacleGeneratorReusesItsPooledCopiesForStarsVehiclesAndTrailers()
 	{
 		Play.Load("run");
 		Engine.Frame();
