@@ -33,7 +33,7 @@ public	class	CharacterTrigger	:	MonoBehaviour {
 
 		/// <summary>
 		/// Knocks the hit vehicle back at -4, -2, -1, holds it at 0 for 2 seconds, then restores
-		/// the speed read on entry.
+		/// the speed read on entry. It runs on the vehicle, so hiding the vehicle ends it.
 		/// </summary>
 		IEnumerator	BackHit	(GameObject ob) {
 
@@ -131,7 +131,7 @@ public	class	CharacterTrigger	:	MonoBehaviour {
 		    & Character.onRoof == 0) {
 
 					character.LocalAudio.audio.PlayOneShot(character.hit);
-				StartCoroutine("BackHit", other.transform.parent.gameObject);
+				other.transform.parent.gameObject.GetComponent<RunPathController>().StartCoroutine(BackHit(other.transform.parent.gameObject));
 				character.HeadOnCollision(other.transform.parent.gameObject);
 					character.LocalAudio.audio.PlayOneShot(character.head1);
 				}
@@ -144,7 +144,7 @@ public	class	CharacterTrigger	:	MonoBehaviour {
 			    & Character.onRoof == 0 & other.transform.parent.gameObject.name != "B_snow_car") {
 				
 				character.LocalAudio.audio.PlayOneShot(character.hit);
-				StartCoroutine("BackHit", other.transform.parent.transform.parent.gameObject);
+				other.transform.parent.transform.parent.gameObject.GetComponent<RunPathController>().StartCoroutine(BackHit(other.transform.parent.transform.parent.gameObject));
 				character.HeadOnCollision(other.transform.parent.transform.parent.gameObject);
 				character.LocalAudio.audio.PlayOneShot(character.head2);
 			}

@@ -132,6 +132,15 @@ public class RunTests
 	}
 
 	[Fact]
+	public void AVehicleTakenAgainFromThePoolIsPlacedAndRunsAtItsOwnSpeed()
+	{
+		Play.Run(98);
+		Assert.DoesNotContain("Exception", Play.Output(() => Engine.Frame(900)));
+		Assert.All(Play.Field<GameObject[]>(C, "MoveObstacle").Where(v => !v.activeSelf),
+			v => Assert.Equal(v.GetComponent<Obstacle>().speed, v.GetComponent<RunPathController>().speed));
+	}
+
+	[Fact]
 	public void ABoardHoldsItsLaneUntilPassedAndLinksToTheBoardBefore()
 	{
 		Play.Load("run", 4);
